@@ -1,4 +1,3 @@
-using ElProject._IVDAL;
 using FluentFTP;
 using System;
 using System.Data;
@@ -339,7 +338,7 @@ namespace HelpClass
                 {
                     // Overwrite with no verification, so a name collision replaces the file
                     // already on the server.
-                    success_flag = client.UploadFile(_fi.FullName, _server_path, FtpExists.Overwrite, false, FtpVerify.None);
+                    success_flag = client.UploadFile(_fi.FullName, _server_path, FtpRemoteExists.Overwrite, false, FtpVerify.None) == FtpStatus.Success;
                 }
                 catch (Exception e)
                 {

@@ -101,7 +101,7 @@ namespace UploadEL
 
             // Splits PIC_TYPE on commas and drops repeats, so "jpg,jpg,png" gives one transfer
             // each for "*.jpg" and "*.png".
-            List<string> picTypes = Enumerable.ToList(Extensions.Distinct<string>(HelpClass.ApplicationConfig._pic_type.Split(new char[] { ',' })));
+            List<string> picTypes = Enumerable.ToList(Enumerable.Distinct<string>(HelpClass.ApplicationConfig._pic_type.Split(new char[] { ',' })));
             foreach (string picType in picTypes)
             {
                 try

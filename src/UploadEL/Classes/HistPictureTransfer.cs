@@ -184,7 +184,7 @@ where serial_nbr='{0}' and process_code = '{1}'
 						//判断是否在包装
 						if (CanUpload(_serialNbr))
 						{
-							bool result = ftpClient1.UploadFile(filePath, _destFilePath, FtpExists.Overwrite, false, FtpVerify.None);
+							bool result = ftpClient1.UploadFile(filePath, _destFilePath, FtpRemoteExists.Overwrite, false, FtpVerify.None) == FtpStatus.Success;
 							if (result)
 							{
 								log.Error(_serialNbr + " " + elGrade + " " + _destFilePath);
