@@ -295,7 +295,7 @@ namespace HelpClass
                 string _file_path = Path.GetDirectoryName(_file_full_path);
                 // This makes the local folder relative to EL_PATH; if the prefix does not match,
                 // the full local path is kept.
-                string _file_path_real = _file_path.Replace(_elPath + "\\", "");
+                string _file_path_real = _file_path.Replace(_elPath + Path.DirectorySeparatorChar, "");
 
 
                 string object_path = Path.Combine(ApplicationConfig._FTP_EL_PATH + "", ApplicationConfig._wks_id.Trim().ToUpper(), _file_path_real);
@@ -472,8 +472,7 @@ where serial_nbr = '" + SqlText(_last_serial_nbr) + @"'
                         // The backup keeps the subfolder layout under the watch path; this relies
                         // on sourceFile starting with _el_watching_path.
                         string _file_path = sourceFile.Replace(_el_path, backup_dir_final);
-                        string _dest_file_name = @"\" + destFileName;
-                        string _file_dir = _file_path.Replace(_dest_file_name, "");
+                        string _file_dir = Path.GetDirectoryName(_file_path);
                         if (pictureType == _picture_type_normal && !Directory.Exists(_file_dir))
                         {
                             Directory.CreateDirectory(_file_dir);

@@ -262,6 +262,7 @@ namespace UploadEL
                         values = values + "('" + defects[i].LOT_ID.ToString() + "','" + HelpClass.ApplicationConfig._wks_id + "','" + defects[i].TIME.ToString() + "','" + defectTypeIds[i] + "','" + defects[i].BLWZ.ToString() + terminator;
                     }
                     string insertSql = "insert into  [mes_main].[dbo].[defects]\r\n(serial_nbr, wks_id, create_date, defect_type_id, defect_position)\r\nvalues" + values;
+                    HelpClass.DBOperation.ExecuteNonQuery(HelpClass.ApplicationConfig._sMesMain, insertSql);
                 }
             }
             stop = false;
@@ -363,6 +364,8 @@ namespace UploadEL
                 HelpClass.ApplicationConfig._bendiuser = HelpClass.DealINI.IniReadValue("SETTING", "BD_NAME");
                 HelpClass.ApplicationConfig._bendiku = HelpClass.DealINI.IniReadValue("SETTING", "BD_SJK");
                 HelpClass.ApplicationConfig._bendisql = HelpClass.DealINI.IniReadValue("SETTING", "BD_SQL");
+                // The EL tester's local database, in the form of ApplicationConfig's connection strings.
+                BDSJK = "server=" + HelpClass.ApplicationConfig._bendiip + ";User id=" + HelpClass.ApplicationConfig._bendiuser + ";Password=" + HelpClass.ApplicationConfig._bendimima + ";database=" + HelpClass.ApplicationConfig._bendiku + ";";
                 lbl_WKS_ID.Text = HelpClass.ApplicationConfig._wks_id;
                 lbl_EL_Grade.Text = "";
 

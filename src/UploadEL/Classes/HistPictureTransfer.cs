@@ -119,11 +119,11 @@ namespace UploadEL.Classes
 					string _folderName = Path.GetDirectoryName(filePath);
 					// The grade key is only the innermost folder name, e.g. "...\\EL\\A1\\OK"
 					// gives "OK".
-					string _folderName_LastName = _folderName.Substring(_folderName.LastIndexOf(@"\") + 1);
+					string _folderName_LastName = Path.GetFileName(_folderName);
 					// Strips the watched root so the remaining relative folder path is mirrored
 					// under /EL/<wks_id> on the server; if the root prefix does not match, the
 					// full local path is kept.
-					string _newFilePath = _folderName.Replace(_elPath + "\\", "");
+					string _newFilePath = _folderName.Replace(_elPath + Path.DirectorySeparatorChar, "");
 					string _newFileDirName = Path.GetDirectoryName(_newFilePath);
 
 					//产线在服务器上EL文件夹的路径
