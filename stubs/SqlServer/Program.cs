@@ -70,7 +70,7 @@ static class Program
                             case 0x10: Login(session, payload, w); break;
                             case 0x01:
                                 int headers = BitConverter.ToInt32(payload, 0);
-                                WriteResult(w, session, session.Execute(Encoding.Unicode.GetString(payload, headers, payload.Length - headers), null), false);
+                                WriteResult(w, session.Execute(Encoding.Unicode.GetString(payload, headers, payload.Length - headers), null), false);
                                 break;
                             case 0x03: Rpc(session, payload, w); break;
                             case 0x06: w.Done(TokenDone, DoneAttention, 0); break;
@@ -217,7 +217,7 @@ static class Program
             values.Add(new KeyValuePair<string, object>(name, ReadValue(p, ref pos)));
         }
         // The first two are the statement and its parameter declarations; the rest are bound by name.
-        WriteResult(w, session, session.Execute((string)values[0].Value, values.Skip(2).ToList()), true);
+        WriteResult(w, session.Execute((string)values[0].Value, values.Skip(2).ToList()), true);
     }
 
     static object ReadValue(byte[] p, ref int pos)
@@ -265,7 +265,7 @@ static class Program
         }
     }
 
-    static void WriteResult(TokenWriter w, Session session, Result result, bool rpc)
+    static void WriteResult(TokenWriter w, Result result, bool rpc)
     {
         byte done = rpc ? TokenDoneInProc : TokenDone;
         if (result.NewDatabase != null) w.EnvChange(1, result.NewDatabase, result.OldDatabase);

@@ -49,6 +49,23 @@ namespace UploadEL.Tests
             Assert.Equal(new[] { "0|ELT01|ELT01|" + ThisIp() }, Rows("SELECT idle_flag, last_user, username, ip FROM config_workstation_idle WHERE wks_id='ELT01'"));
         }
 
+        [Fact]
+        public void LoadConfig_UnreadableConfigGivesAnEmptyOneInsteadOfFailing()
+        {
+            string path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "UploadEL.json");
+            string shipped = System.IO.File.ReadAllText(path);
+            System.IO.File.WriteAllText(path, "{ \"ftpUser\": ");
+            try
+            {
+                typeof(Upload_Generic).Assembly.GetType("Program").GetMethod("LoadConfig").Invoke(null, null);
+                Assert.Null(ApplicationConfig._FTP_USER);
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(path, shipped);
+            }
+        }
+
         [Theory]
         [InlineData("no WKS_ID", "请设置设备ID")]
         [InlineData("EL path missing", "请设置EL监控路径")]
