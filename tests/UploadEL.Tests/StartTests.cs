@@ -57,7 +57,7 @@ namespace UploadEL.Tests
             System.IO.File.WriteAllText(path, "{ \"ftpUser\": ");
             try
             {
-                typeof(Upload_Generic).Assembly.GetType("Program").GetMethod("LoadConfig").Invoke(null, null);
+                LoadConfig();
                 Assert.Null(ApplicationConfig._FTP_USER);
             }
             finally

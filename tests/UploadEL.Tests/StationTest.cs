@@ -36,7 +36,7 @@ namespace UploadEL.Tests
 
         protected StationTest()
         {
-            typeof(Upload_Generic).Assembly.GetType("Program").GetMethod("LoadConfig").Invoke(null, null);
+            LoadConfig();
             File.WriteAllText(ApplicationConfig._iniPath, ShippedIni);
             Exec(@"DELETE FROM mes_level2_iface.dbo.el_hist;
 DELETE FROM mes_main.dbo.defects;
@@ -78,6 +78,12 @@ INSERT INTO mes_level2_iface.dbo.config_wks_attribute (wks_id, parm_name, parm_v
             File.WriteAllText(ApplicationConfig._iniPath, ShippedIni);
             // Takes the quit message that a failed start or the exit button posted, as the ended program would.
             Application.DoEvents();
+        }
+
+        /// <summary>Program.LoadConfig: reads UploadEL.json beside UploadEL.exe.</summary>
+        protected static void LoadConfig()
+        {
+            typeof(Upload_Generic).Assembly.GetType("Program").GetMethod("LoadConfig").Invoke(null, null);
         }
 
         /// <summary>Starts the main window as Program.Main does after the sign-in.</summary>
