@@ -300,9 +300,10 @@ namespace HelpClass
 
         }
         /// <summary>
-        /// Shared static field, overwritten on every call; an unknown prefix returns whatever
-        /// adapter the previous call left, or null on the first call.
+        /// One field per thread, overwritten on every call on that thread; an unknown prefix
+        /// returns whatever adapter the thread's previous call left, or null on its first call.
         /// </summary>
+        [ThreadStatic]
         private static DbDataAdapter _Adapter = null;
         private static DbDataAdapter Adapter(string strDBType)
         {

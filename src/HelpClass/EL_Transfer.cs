@@ -115,7 +115,7 @@ namespace HelpClass
             int try_open_count = 0;
             bool file_open_success = false;//作为是否继续运行传输的标志
             // Waits until the writer releases the file by trying an exclusive open. IO failures
-            // retry every 50 ms up to 100 times, about 5 s in total.
+            // retry every 50 ms up to 100 times, about 5 s in total; other failures count too.
             while (try_open_count < 100)
             {
                 try
@@ -136,8 +136,7 @@ namespace HelpClass
                 catch (Exception ex)
                 {
                     log.Error(ex);
-                    // Non-IO failures do not increment the counter, so a persistent one keeps this
-                    // loop spinning.
+                    try_open_count++;
                     continue;
                 }
             }
@@ -159,6 +158,7 @@ namespace HelpClass
                         //韩国产线FTP传输的同时也需要将数据写入数据库
                         if (ApplicationConfig._wks_type == "BZHEL")
                         {
+                            _last_el_grade = grade;
                             FTP_Transfer();
                         }
                         else
@@ -284,9 +284,10 @@ namespace HelpClass
         //按文件夹规则上传FTP
         private static void FTP_Transfer()
         {
+            FtpClient client = null;
             try
             {
-                FtpClient client = new FtpClient(ApplicationConfig._ftp_server);
+                client = new FtpClient(ApplicationConfig._ftp_server);
                 client.Encoding = Encoding.UTF8;
                 client.Credentials = new System.Net.NetworkCredential(ApplicationConfig._FTP_USER, ApplicationConfig._FTP_PW);
                 client.Connect();
@@ -306,8 +307,8 @@ namespace HelpClass
                 }
                 _server_path = object_path + "/" + _file_full_name;
                 //判断文件是否之前已进行传输
-                string temp_server_path = _server_path.Split('.')[0].ToString();
-                string temp_server_path_suffix = _server_path.Split('.')[1].ToString();
+                string temp_server_path = Path.ChangeExtension(_server_path, null);
+                string temp_server_path_suffix = Path.GetExtension(_server_path).TrimStart('.');
                 string strSql_Path_num = @" 
                     	SELECT COUNT(serial_nbr) as number
                   FROM [mes_level2_iface].[dbo].[el_hist]
@@ -429,14 +430,17 @@ where serial_nbr = '" + SqlText(_last_serial_nbr) + @"'
             {
                 _el_trans_resault = EL_TRANSFER_RESAULT.FTP_TRANSFER_FAIL;
             }
-            // On an exception the client is never disconnected, because Disconnect is only reached
-            // on the normal path.
             client.Disconnect();
             }
             catch (Exception e)
             {
                 log.Error(e);
                 _el_trans_resault = EL_TRANSFER_RESAULT.FTP_TRANSFER_FAIL;
+            }
+            finally
+            {
+                // Closes the connection on every path, an exception's included.
+                if (client != null) client.Dispose();
             }
         }
         private static void MovePicture(int pictureType, string sourceFile, string destFileName, string folderName)
@@ -500,6 +504,7 @@ where serial_nbr = '" + SqlText(_last_serial_nbr) + @"'
                             catch (Exception ex)
                             {
                                 log.Error(ex);
+                                try_open_count_500++;
                             }
                         }
                         try
@@ -537,6 +542,7 @@ where serial_nbr = '" + SqlText(_last_serial_nbr) + @"'
                             catch (Exception ex)
                             {
                                 log.Error(ex);
+                                try_open_count_5000++;
                             }
                         }
                         log.Debug("准备删除");

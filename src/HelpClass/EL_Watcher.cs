@@ -61,13 +61,11 @@ namespace HelpClass
         /// <param name="e"></param>
         private static void _FileWatcher_Changed(object sender, System.IO.FileSystemEventArgs e)
         {
-            // Every watcher whose extension text appears anywhere in the path fires the event, so
-            // one file can be reported more than once.
-            foreach (var item in _FileWatcherList)
+            // A copy of the list, as watchers may still be added while an event comes.
+            foreach (var item in _FileWatcherList.ToArray())
             {
-                // The match is a case-insensitive substring test on the full path, not an
-                // end-of-name check.
-                if (e.FullPath.ToUpper().Contains(item.Filter.ToUpper().Split('.')[1]))
+                // The match is a case-insensitive test of the file's extension, e.g. ".JPG".
+                if (e.FullPath.ToUpper().EndsWith(item.Filter.ToUpper().Substring(1)))
                 {
                     //创建文件系统信息对象
                     FileInfo el_fi = new FileInfo(e.FullPath);

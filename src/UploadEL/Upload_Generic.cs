@@ -39,8 +39,8 @@ namespace UploadEL
         public bool stop = false;
         private System.Windows.Forms.Timer timer3 = new System.Windows.Forms.Timer();
         /// <summary>
-        /// Set on a worker thread in UpdateUI and cleared on the UI thread after the hold dialog
-        /// closes.
+        /// Set on a worker thread in UpdateUI and cleared on the UI thread before the hold dialog
+        /// opens, so an NG that comes while it is open opens it again.
         /// </summary>
         public bool TIMER_OP = false;
         private Thread histPicTransferThread = null;
@@ -132,8 +132,8 @@ namespace UploadEL
                 // ShowDialog keeps pumping messages, so the timer is stopped while the dialog is
                 // open. Otherwise another tick could open a second hold dialog.
                 timer3.Enabled = false;
-                ELbadness_Click(null, null);
                 TIMER_OP = false;
+                ELbadness_Click(null, null);
                 timer3.Enabled = true;
             }
         }
@@ -211,8 +211,8 @@ namespace UploadEL
             List<HelpClass.BL_DATA> defects = rows == null ? null : Enumerable.ToList(rows);
             if (defects != null && defects.Count > 0)
             {
-                // Indexed by defect row, so it holds up to 30 rows.
-                string[] defectTypeIds = new string[30];
+                // Indexed by defect row, one entry for each.
+                string[] defectTypeIds = new string[defects.Count];
                 string unknownTypes = "";
 
                 string typeSql = "SELECT a.defect_type_id,a.defect_type_name\r\n  FROM [mes_main].[dbo].[config_defect_type] a\r\n  left join mes_main.dbo.config_defect_group b\r\n  on a.defect_group_id =b.defect_group_id \r\n  where a.active_flag =1 and b.defect_group_name = '叠层返修'";
@@ -578,6 +578,7 @@ namespace UploadEL
                 badness dialog = new badness();
                 dialog.StartPosition = FormStartPosition.CenterParent;
                 dialog.ShowDialog();
+                dialog.Dispose();
             }
             finally
             {

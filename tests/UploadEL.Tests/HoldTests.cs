@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -20,32 +21,42 @@ namespace UploadEL.Tests
         }
 
         [Fact]
-        public void Hold_OpensByItselfForAnNgGradeAndCopiesTheTestersDefects()
+        public void Hold_OpensByItselfForEachNgGradeAndCopiesTheTestersDefects()
         {
             Upload_Generic form = StartAndWait();
             Control<CheckBox>(form, "checkBox1").Checked = true;
+            badness first = null;
 
-            using (new Operator(Hold(null)))
+            // A second NG picture comes while the first one's dialog is open.
+            using (new Operator(() => (first = OpenForm<badness>()) != null,
+                () => { Picture("B/SN1002_2.jpg"); return true; },
+                () => Control<RichTextBox>(form, "rtxSerialNbr").Text == "SN1002_2" && Hold(null)(),
+                () => OpenForm<badness>() != first && Hold(null)()))
             {
                 Picture("B/SN1002.jpg");
-                WaitFor(() => Rows(Defects).Count > 0 && OpenForm<badness>() == null);
+                WaitFor(() => Rows(Defects).Count == 4 && OpenForm<badness>() == null);
             }
 
-            Assert.Equal(new[] { "SN1002|ELT01|2026-12-01 08:30:00|101|A3", "SN1002|ELT01|2026-12-01 08:30:05|102|B5" }, Rows(Defects));
+            Assert.Equal(new[] { "SN1002|ELT01|2026-12-01 08:30:00|101|A3", "SN1002|ELT01|2026-12-01 08:30:00|101|A3",
+                "SN1002|ELT01|2026-12-01 08:30:05|102|B5", "SN1002|ELT01|2026-12-01 08:30:05|102|B5" }, Rows(Defects));
         }
 
-        [Fact]
-        public void Hold_ADefectNameThatIsNotConfiguredAddsNothing()
+        [Theory]
+        [InlineData("SN1003", 0)] // a defect name that is not configured adds nothing
+        [InlineData("SN1004", 31)]
+        public void Hold_TheButtonCopiesTheLotsDefectsWhenAllAreConfigured(string serial, int added)
         {
+            Exec("DELETE FROM el_local.dbo.el_defect WHERE LOT_ID='SN1004'; INSERT INTO el_local.dbo.el_defect (LOT_ID, JTH, TIME, BLX, BLWZ) VALUES "
+                + string.Join(",", Enumerable.Range(1, 31).Select(i => "('SN1004', 'EL01', '2026-12-01 10:00:00', N'隐裂', 'A" + i + "')")));
             Upload_Generic form = StartAndWait();
 
-            using (new Operator(Hold("SN1003")))
+            using (new Operator(Hold(serial)))
             {
                 Control<Button>(form, "ELbadness").PerformClick();
             }
 
             Assert.Null(OpenForm<badness>());
-            Assert.Empty(Rows(Defects));
+            Assert.Equal(added, Rows(Defects).Count);
         }
     }
 }

@@ -53,6 +53,7 @@ INSERT INTO mes_level2_iface.dbo.config_wks_attribute (wks_id, parm_name, parm_v
             Login.frmLogin.send_user = "op01";
             EL_Transfer._el_trans_resault = EL_TRANSFER_RESAULT.SUCCESS;
             EL_Transfer._last_trans_file = "";
+            EL_Transfer._last_el_grade = "";
         }
 
         public void Dispose()

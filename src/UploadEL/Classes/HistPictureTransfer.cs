@@ -57,6 +57,7 @@ namespace UploadEL.Classes
 		public void TransferHistPictures()
 		{
 			//访问数据库获取EL等级映射的路径
+			FluentFTP.FtpClient ftpClient1 = null;
 			try
 			{
 				var tsql = @"
@@ -100,7 +101,7 @@ namespace UploadEL.Classes
 				string _date = _tnow.ToString("yyyy-MM-dd");
 
 				///////////////////FTP先连接/////////////
-				FluentFTP.FtpClient ftpClient1 = new FtpClient(ApplicationConfig._ftp_server);
+				ftpClient1 = new FtpClient(ApplicationConfig._ftp_server);
 				ftpClient1.Credentials = new NetworkCredential(ApplicationConfig._FTP_USER, ApplicationConfig._FTP_PW);
 				log.Error(ApplicationConfig._ftp_server.ToString());
 				ftpClient1.Connect();
@@ -150,11 +151,9 @@ namespace UploadEL.Classes
 
 					//目标文件路径的修正
 					string _destFilePath = _line_el_path + "/" + _fileName;
-					// Splitting on the first dot means a path holding more than one dot loses
-					// everything after the second; a name with no dot throws here and ends the
-					// run.
-					string fname = _destFilePath.Split('.')[0].ToString();
-					string fext = _destFilePath.Split('.')[1].ToString();
+					// Only the file name's own extension is split off, so dots in folder names stay.
+					string fname = Path.ChangeExtension(_destFilePath, null);
+					string fext = Path.GetExtension(_destFilePath).TrimStart('.');
 
 					//序列号的返工判断
 					var tsql1 = @"
@@ -221,6 +220,11 @@ where serial_nbr='{0}' and process_code = '{1}'
 
 				log.Error(ex);
 
+			}
+			finally
+			{
+				// Closes the FTP connection on every path, an exception's included.
+				if (ftpClient1 != null) ftpClient1.Dispose();
 			}
 
 		}
@@ -336,6 +340,7 @@ where serial_nbr='{0}' and process_code = '{1}'
 							catch (Exception e1)
 							{
 								log.Error(e1);
+								t++;
 							}
 						}
 
@@ -371,6 +376,7 @@ where serial_nbr='{0}' and process_code = '{1}'
 							catch (Exception e1)
 							{
 								log.Error(e1);
+								m++;
 							}
 						}
 
