@@ -16,7 +16,7 @@ namespace HelpClass
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
 
-        #region ров
+        #region result
         //成功  无异常-1
         //失败  FTP传输失败-2
         //失败  EL文件大小不合规-3
@@ -120,9 +120,7 @@ namespace HelpClass
             {
                 try
                 {
-                    FileStream file_stream = null;
-                    file_stream = File.Open(_fi.FullName,
-                                                           FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                    FileStream file_stream = File.Open(_fi.FullName, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
                     file_stream.Close();
                     file_open_success = true;
                     break;
@@ -240,8 +238,7 @@ namespace HelpClass
             strSql = string.Format(strSql, SqlText(serial));
             string _pallet_nbr = DBOperation.ExecuteReader(ApplicationConfig._sMesLevel2Iface, strSql, (IDataRecord r) =>
             {
-                string _sPalletNbr = r.IsDBNull(0) ? "" : r.GetString(0);
-                return _sPalletNbr;
+                return r.IsDBNull(0) ? "" : r.GetString(0);
             }).FirstOrDefault();
                 // Any non-empty pallet number means the module is packed; no row or a NULL pallet
                 // allows the upload.
@@ -269,8 +266,7 @@ namespace HelpClass
                 {
                     // A NULL el_grade in the mapping would throw here, because IsDBNull is not
                     // checked.
-                    string _sQualityGrade = r.GetString(0);
-                    return _sQualityGrade;
+                    return r.GetString(0);
                 }).FirstOrDefault();
             }
             catch (Exception)
@@ -299,7 +295,7 @@ namespace HelpClass
                 string _file_path_real = _file_path.Replace(_elPath + Path.DirectorySeparatorChar, "");
 
 
-                string object_path = Path.Combine(ApplicationConfig._FTP_EL_PATH + "", ApplicationConfig._wks_id.Trim().ToUpper(), _file_path_real);
+                string object_path = Path.Combine(ApplicationConfig._FTP_EL_PATH, ApplicationConfig._wks_id.Trim().ToUpper(), _file_path_real);
                 object_path = object_path.GetFtpPath();
                 if (!client.DirectoryExists(object_path))
                 {
@@ -318,15 +314,13 @@ namespace HelpClass
                 strSql_Path_num = string.Format(strSql_Path_num, SqlText(_last_serial_nbr), SqlText(ApplicationConfig._wks_type));
                  int _el_path_num = DBOperation.ExecuteReader(ApplicationConfig._sMesLevel2Iface, strSql_Path_num, (IDataRecord r) =>
                 {
-                    int _iPath_num =r.IsDBNull(0)?0: r.GetInt32(0);
-                    return _iPath_num;
+                    return r.IsDBNull(0) ? 0 : r.GetInt32(0);
                 }).FirstOrDefault();
             // On a re-test the file name gets a count suffix; with 2 earlier rows, "SN1.jpg" is
             // uploaded as "SN1-3.jpg".
             if (_el_path_num != 0)
             {
-                int temp_num = _el_path_num + 1;
-                _server_path = temp_server_path + "-" + temp_num + "." + temp_server_path_suffix;
+                _server_path = temp_server_path + "-" + (_el_path_num + 1) + "." + temp_server_path_suffix;
             }
 
             int try_ftp_count = 0;
@@ -485,26 +479,24 @@ where serial_nbr = '" + SqlText(_last_serial_nbr) + @"'
                         // only after the copy is confirmed free.
                         File.Copy(sourceFile, _file_path, true);
                         //判断文件复制是否关闭
-                        int try_open_count_500 = 0;
-                        while (try_open_count_500 < 100)
+                        int try_open_backup_count = 0;
+                        while (try_open_backup_count < 100)
                         {
                             try
                             {
-                                FileStream file_stream_close = null;
-                                file_stream_close = File.Open(_file_path,
-                                                                       FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                                FileStream file_stream_close = File.Open(_file_path, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
                                 file_stream_close.Close();
                                 break;
                             }
                             catch (IOException)
                             {
                                 System.Threading.Thread.Sleep(50);
-                                try_open_count_500++;
+                                try_open_backup_count++;
                             }
                             catch (Exception ex)
                             {
                                 log.Error(ex);
-                                try_open_count_500++;
+                                try_open_backup_count++;
                             }
                         }
                         try
@@ -523,26 +515,24 @@ where serial_nbr = '" + SqlText(_last_serial_nbr) + @"'
                         log.Debug("开始拷贝");
                         File.Copy(sourceFile, _file_path, true);
                         //判断文件复制是否关闭
-                        int try_open_count_5000 = 0;
-                        while (try_open_count_5000 < 100)
+                        int try_open_invalid_count = 0;
+                        while (try_open_invalid_count < 100)
                         {
                             try
                             {
-                                FileStream file_stream_close = null;
-                                file_stream_close = File.Open(_file_path,
-                                                                       FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                                FileStream file_stream_close = File.Open(_file_path, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
                                 file_stream_close.Close();
                                 break;
                             }
                             catch (IOException)
                             {
                                 System.Threading.Thread.Sleep(50);
-                                try_open_count_5000++;
+                                try_open_invalid_count++;
                             }
                             catch (Exception ex)
                             {
                                 log.Error(ex);
-                                try_open_count_5000++;
+                                try_open_invalid_count++;
                             }
                         }
                         log.Debug("准备删除");

@@ -57,7 +57,7 @@ namespace UploadEL.Classes
 		public void TransferHistPictures()
 		{
 			//访问数据库获取EL等级映射的路径
-			FluentFTP.FtpClient ftpClient1 = null;
+			FluentFTP.FtpClient ftpClient = null;
 			try
 			{
 				var tsql = @"
@@ -95,16 +95,11 @@ namespace UploadEL.Classes
 					return;
 				}
 
-				///////*获取路径*///////
-				DateTime _tnow = DateTime.Now;
-				string _year = _tnow.Year.ToString();
-				string _date = _tnow.ToString("yyyy-MM-dd");
-
 				///////////////////FTP先连接/////////////
-				ftpClient1 = new FtpClient(ApplicationConfig._ftp_server);
-				ftpClient1.Credentials = new NetworkCredential(ApplicationConfig._FTP_USER, ApplicationConfig._FTP_PW);
-				log.Error(ApplicationConfig._ftp_server.ToString());
-				ftpClient1.Connect();
+				ftpClient = new FtpClient(ApplicationConfig._ftp_server);
+				ftpClient.Credentials = new NetworkCredential(ApplicationConfig._FTP_USER, ApplicationConfig._FTP_PW);
+				log.Error(ApplicationConfig._ftp_server);
+				ftpClient.Connect();
 
 				log.Error("准备上传历史图片");
 				foreach (string filePath in filenames)
@@ -125,14 +120,13 @@ namespace UploadEL.Classes
 					// under /EL/<wks_id> on the server; if the root prefix does not match, the
 					// full local path is kept.
 					string _newFilePath = _folderName.Replace(_elPath + Path.DirectorySeparatorChar, "");
-					string _newFileDirName = Path.GetDirectoryName(_newFilePath);
 
 					//产线在服务器上EL文件夹的路径
-					var _line_el_path = System.IO.Path.Combine("/EL", ApplicationConfig._wks_id.Trim().ToUpper(), _newFilePath);
+					var _line_el_path = System.IO.Path.Combine(ApplicationConfig._FTP_EL_PATH, ApplicationConfig._wks_id.Trim().ToUpper(), _newFilePath);
 					_line_el_path = _line_el_path.GetFtpPath();
-					if (!ftpClient1.DirectoryExists(_line_el_path))
+					if (!ftpClient.DirectoryExists(_line_el_path))
 					{
-						ftpClient1.CreateDirectory(_line_el_path);
+						ftpClient.CreateDirectory(_line_el_path);
 					}
 
 					// "ABC123_2" becomes "ABC123", so repeated shots of one product share a serial
@@ -156,25 +150,23 @@ namespace UploadEL.Classes
 					string fext = Path.GetExtension(_destFilePath).TrimStart('.');
 
 					//序列号的返工判断
-					var tsql1 = @"
+					var tsqlHistCount = @"
 	SELECT COUNT(serial_nbr) as number
   FROM [mes_level2_iface].[dbo].[el_hist]
 where serial_nbr='{0}' and process_code = '{1}'
  Group By process_code
 ";
-					tsql1 = string.Format(tsql1, _serialNbr.Replace("'", "''"), QuoteLiteral(ApplicationConfig._wks_type));
-					int num1 = HelpClass.DBOperation.ExecuteReader<int>(ApplicationConfig._sMesLevel2Iface, tsql1, r =>
+					tsqlHistCount = string.Format(tsqlHistCount, _serialNbr.Replace("'", "''"), QuoteLiteral(ApplicationConfig._wks_type));
+					int histCount = HelpClass.DBOperation.ExecuteReader<int>(ApplicationConfig._sMesLevel2Iface, tsqlHistCount, r =>
 					{
-						int oneResult = r.IsDBNull(0) ? 0 : r.GetInt32(0);
-						return oneResult;
+						return r.IsDBNull(0) ? 0 : r.GetInt32(0);
 
 					}).FirstOrDefault();
 					// A serial already recorded for this process gets a numbered copy, e.g. two
 					// earlier rows give "name-3.jpg", so earlier uploads are not overwritten.
-					if (num1 != 0)
+					if (histCount != 0)
 					{
-						int num2 = num1 + 1;
-						_destFilePath = fname + "-" + num2.ToString() + "." + fext;
+						_destFilePath = fname + "-" + (histCount + 1) + "." + fext;
 					}
 					if (dic_elgrade_mapping.ContainsKey(_folderName_LastName))
 					{
@@ -183,7 +175,7 @@ where serial_nbr='{0}' and process_code = '{1}'
 						//判断是否在包装
 						if (CanUpload(_serialNbr))
 						{
-							bool result = ftpClient1.UploadFile(filePath, _destFilePath, FtpRemoteExists.Overwrite, false, FtpVerify.None) == FtpStatus.Success;
+							bool result = ftpClient.UploadFile(filePath, _destFilePath, FtpRemoteExists.Overwrite, false, FtpVerify.None) == FtpStatus.Success;
 							if (result)
 							{
 								log.Error(_serialNbr + " " + elGrade + " " + _destFilePath);
@@ -206,7 +198,7 @@ where serial_nbr='{0}' and process_code = '{1}'
 						MovePicture(_picture_type_grade_not_defined, filePath, _fileName, _folderName_LastName);
 					}
 				}
-				ftpClient1.Disconnect();
+				ftpClient.Disconnect();
 
 				//历史图片传输结束
 				_transferResult = _transfer_result_success;
@@ -224,7 +216,7 @@ where serial_nbr='{0}' and process_code = '{1}'
 			finally
 			{
 				// Closes the FTP connection on every path, an exception's included.
-				if (ftpClient1 != null) ftpClient1.Dispose();
+				if (ftpClient != null) ftpClient.Dispose();
 			}
 
 		}
@@ -245,8 +237,7 @@ where serial_nbr='{0}' and process_code = '{1}'
 			tsql = string.Format(tsql, serial.Replace("'", "''"));
 			string palletno = HelpClass.DBOperation.ExecuteReader<string>(ApplicationConfig._sMesLevel2Iface, tsql, r =>
 			{
-				string oneResult = r.IsDBNull(0) ? "" : r.GetString(0);
-				return oneResult;
+				return r.IsDBNull(0) ? "" : r.GetString(0);
 
 			}).FirstOrDefault();
 			if (!string.IsNullOrEmpty(palletno))
@@ -327,9 +318,8 @@ where serial_nbr='{0}' and process_code = '{1}'
 						{
 							try
 							{
-								FileStream fireaded = null; //尝试打开文件
-								fireaded = File.Open(destFileFullPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None); //*这里可能会发生异常
-								fireaded.Close();
+								FileStream fileStream = File.Open(destFileFullPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None); //尝试打开文件，*这里可能会发生异常
+								fileStream.Close();
 								break;
 							}
 							catch (IOException) //表示尚在复制中
@@ -363,9 +353,8 @@ where serial_nbr='{0}' and process_code = '{1}'
 						{
 							try
 							{
-								FileStream fireaded = null; //尝试打开文件
-								fireaded = File.Open(destFileFullPath_gradDefine, FileMode.Open, FileAccess.ReadWrite, FileShare.None); //*这里可能会发生异常
-								fireaded.Close();
+								FileStream fileStream = File.Open(destFileFullPath_gradDefine, FileMode.Open, FileAccess.ReadWrite, FileShare.None); //尝试打开文件，*这里可能会发生异常
+								fileStream.Close();
 								break;
 							}
 							catch (IOException) //表示尚在复制中
@@ -401,12 +390,10 @@ where serial_nbr='{0}' and process_code = '{1}'
 		//执行存储过程
 		private IEnumerable<String> GetProcedureRtnString(string procedureName, Dictionary<string, object> dic)
 		{
-			var enumerable_1 = HelpClass.DBOperation.ExecuteReader<string>(ApplicationConfig._sMesLevel2Iface, procedureName, dic, r =>
+			return HelpClass.DBOperation.ExecuteReader<string>(ApplicationConfig._sMesLevel2Iface, procedureName, dic, r =>
 			{
-				String oneResult = r.GetString(0);
-				return oneResult;
+				return r.GetString(0);
 			});
-			return enumerable_1;
 		}
 
 		/// <summary>
