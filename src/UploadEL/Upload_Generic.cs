@@ -17,11 +17,11 @@ namespace UploadEL
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
-        /// 0xF012 is SC_MOVE (0xF010) combined with HTCAPTION (2). Sending it makes Windows drag
-        /// the window as if by its title bar.
+        /// SC_MOVE combined with HTCAPTION (0xF012). Sending it makes Windows drag the window as
+        /// if by its title bar.
         /// </summary>
-        private const int WM_SYSCOMMAND = 0x0112;
-        private const int SC_MOVE_HTCAPTION = 0xF012;
+        private const int WM_SYSCOMMAND = HelpClass.WinApi.WM_SYSCOMMAND;
+        private const int SC_MOVE_HTCAPTION = HelpClass.WinApi.SC_MOVE + HelpClass.WinApi.HTCAPTION;
 
         public static string BDSJK = "";
 
@@ -82,7 +82,7 @@ namespace UploadEL
             IPAddress address = HelpClass.IpFinder.GetIPAddress();
             if (address != null)
             {
-                IEnumerable<string> parts = Enumerable.Select(address.GetAddressBytes(), number => Convert.ToString(number, 10));
+                IEnumerable<string> parts = address.GetAddressBytes().Select(number => Convert.ToString(number, 10));
                 _sIPAddress = string.Join(".", parts);
             }
 
@@ -101,7 +101,7 @@ namespace UploadEL
 
             // Splits PIC_TYPE on commas and drops repeats, so "jpg,jpg,png" gives one transfer
             // each for "*.jpg" and "*.png".
-            List<string> picTypes = Enumerable.ToList(Enumerable.Distinct<string>(HelpClass.ApplicationConfig._pic_type.Split(new char[] { ',' })));
+            List<string> picTypes = HelpClass.ApplicationConfig._pic_type.Split(',').Distinct().ToList();
             foreach (string picType in picTypes)
             {
                 try
@@ -154,9 +154,8 @@ namespace UploadEL
             }
 
             // One background thread per picture type, all running at once.
-            foreach (HistPictureTransfer item in histPictureTransferList)
+            foreach (HistPictureTransfer transfer in histPictureTransferList)
             {
-                HistPictureTransfer transfer = item;
                 histPicTransferThread = new Thread(new ThreadStart(() => transfer.TransferHistPictures()));
                 histPicTransferThread.IsBackground = true;
                 histPicTransferThread.Start();
@@ -208,7 +207,7 @@ namespace UploadEL
                 }
             });
 
-            List<HelpClass.BL_DATA> defects = rows == null ? null : Enumerable.ToList(rows);
+            List<HelpClass.BL_DATA> defects = rows == null ? null : rows.ToList();
             if (defects != null && defects.Count > 0)
             {
                 // Indexed by defect row, one entry for each.
@@ -231,7 +230,7 @@ namespace UploadEL
                         throw;
                     }
                 });
-                List<HelpClass.defect_type> defectTypes = typeRows == null ? new List<HelpClass.defect_type>() : Enumerable.ToList(typeRows);
+                List<HelpClass.defect_type> defectTypes = typeRows == null ? new List<HelpClass.defect_type>() : typeRows.ToList();
 
                 for (int i = 0; i < defects.Count; i++)
                 {
@@ -239,7 +238,7 @@ namespace UploadEL
                     bool found = false;
                     for (int j = 0; j < defectTypes.Count; j++)
                     {
-                        if (defects[i].BLX.ToString() == defectTypes[j].defect_type_name.ToString())
+                        if (defects[i].BLX == defectTypes[j].defect_type_name)
                         {
                             defectTypeIds[i] = defectTypes[j].defect_type_id.ToString();
                             found = true;
@@ -248,7 +247,7 @@ namespace UploadEL
                         // With no defect types at all, nothing is added and the id stays null.
                         if (!found && j == defectTypes.Count - 1)
                         {
-                            unknownTypes = unknownTypes + "(" + defects[i].BLX.ToString() + ")";
+                            unknownTypes = unknownTypes + "(" + defects[i].BLX + ")";
                         }
                     }
                 }
@@ -259,7 +258,7 @@ namespace UploadEL
                     for (int i = 0; i < defects.Count; i++)
                     {
                         string terminator = i == defects.Count - 1 ? "');" : "'),";
-                        values = values + "('" + defects[i].LOT_ID.ToString() + "','" + HelpClass.ApplicationConfig._wks_id + "','" + defects[i].TIME.ToString() + "','" + defectTypeIds[i] + "','" + defects[i].BLWZ.ToString() + terminator;
+                        values = values + "('" + defects[i].LOT_ID + "','" + HelpClass.ApplicationConfig._wks_id + "','" + defects[i].TIME + "','" + defectTypeIds[i] + "','" + defects[i].BLWZ + terminator;
                     }
                     string insertSql = "insert into  [mes_main].[dbo].[defects]\r\n(serial_nbr, wks_id, create_date, defect_type_id, defect_position)\r\nvalues" + values;
                     HelpClass.DBOperation.ExecuteNonQuery(HelpClass.ApplicationConfig._sMesMain, insertSql);
@@ -476,11 +475,11 @@ namespace UploadEL
                 }
             });
 
-            List<HelpClass.Wks_Attribute> attributes = rows == null ? null : Enumerable.ToList(rows);
+            List<HelpClass.Wks_Attribute> attributes = rows == null ? null : rows.ToList();
             if (attributes != null && attributes.Count > 0)
             {
                 // Find returns the first row when a name is repeated.
-                HelpClass.Wks_Attribute found = attributes.Find(item => item.parm_name == "FTP_SERVER");
+                HelpClass.Wks_Attribute found = attributes.Find(item => item.parm_name == HelpClass.ApplicationConfig._ATTRIBUTE_FTP_SERVER);
                 if (found != null)
                 {
                     HelpClass.ApplicationConfig._ftp_server = found.parm_value_string;
@@ -490,7 +489,7 @@ namespace UploadEL
                     result = false;
                 }
 
-                found = attributes.Find(item => item.parm_name == "PIC_TYPE");
+                found = attributes.Find(item => item.parm_name == HelpClass.ApplicationConfig._ATTRIBUTE_PICTURE_TYPE);
                 if (found != null)
                 {
                     HelpClass.ApplicationConfig._pic_type = found.parm_value_string;
@@ -500,7 +499,7 @@ namespace UploadEL
                     result = false;
                 }
 
-                found = attributes.Find(item => item.parm_name == "WKS_TYPE");
+                found = attributes.Find(item => item.parm_name == HelpClass.ApplicationConfig._ATTRIBUTE_WKS_TYPE);
                 if (found != null)
                 {
                     HelpClass.ApplicationConfig._wks_type = found.parm_value_string;
@@ -510,7 +509,7 @@ namespace UploadEL
                     result = false;
                 }
 
-                found = attributes.Find(item => item.parm_name == "BACKUP_DIR");
+                found = attributes.Find(item => item.parm_name == HelpClass.ApplicationConfig._ATTRIBUTE_BACKUP_DIR);
                 if (found != null)
                 {
                     HelpClass.ApplicationConfig._backup_dir = found.parm_value_string;
@@ -533,7 +532,7 @@ namespace UploadEL
             // and Init reports that the station was not found.
             string sql = "\r\nSELECT a.wks_id,a.process_code,b.idle_flag,b.last_user,b.username,b.ip\r\n FROM mes_main.dbo.config_workstation a \r\n inner join mes_main.dbo.config_workstation_idle b\r\n\ton a.wks_id=b.wks_id\r\n where a.wks_id='{0}'\r\n";
             sql = string.Format(sql, QuoteSql(HelpClass.ApplicationConfig._wks_id));
-            mo_wks = Enumerable.FirstOrDefault(HelpClass.DBOperation.ExecuteReader<HelpClass.Idle_Workstation>(HelpClass.ApplicationConfig._sMesLevel2Iface, sql, r =>
+            mo_wks = HelpClass.DBOperation.ExecuteReader<HelpClass.Idle_Workstation>(HelpClass.ApplicationConfig._sMesLevel2Iface, sql, r =>
             {
                 try
                 {
@@ -553,7 +552,7 @@ namespace UploadEL
                     log.Error(ex);
                     throw;
                 }
-            }));
+            }).FirstOrDefault();
         }
 
         private void MainForm_MouseDown(object sender, MouseEventArgs e)

@@ -18,7 +18,7 @@ namespace UploadEL
 
         private void btnHold_Click(object sender, EventArgs e)
         {
-            Upload_Generic main = Enumerable.FirstOrDefault(Application.OpenForms.OfType<Upload_Generic>());
+            Upload_Generic main = Application.OpenForms.OfType<Upload_Generic>().FirstOrDefault();
             if (main != null)
             {
                 main.GetTs(txtSerialNbr.Text.Trim());
