@@ -15,19 +15,17 @@ static class Program
 
     public static void LoadConfig()
     {
-        var __assembly_file = Assembly.GetExecutingAssembly().Location;
-        var __assembly_dir = Path.GetDirectoryName(__assembly_file);
-        var __config_name = Path.GetFileNameWithoutExtension(__assembly_file) + ".json";
-        var __config_file = Path.Combine(__assembly_dir, __config_name);
+        var assemblyFile = Assembly.GetExecutingAssembly().Location;
+        var assemblyDir = Path.GetDirectoryName(assemblyFile);
+        var configName = Path.GetFileNameWithoutExtension(assemblyFile) + ".json";
+        var configFile = Path.Combine(assemblyDir, configName);
         // The config file is the executable's own name with a .json extension, in the same folder;
         // for example UploadEL.exe reads UploadEL.json.
-        var __bytes = StorageUtility.ReadFile(__config_file, true);
-        var __text = __bytes.Text();
-        var __json = Json.From(__text);
+        var json = Json.From(StorageUtility.ReadFile(configFile, true).Text());
         // An unreadable or missing config falls back to an empty object, so later lookups run
         // against an empty object instead of a null reference.
-        if (!__json) __json = Json.NewObject();
-        _config = __json;
+        if (!json) json = Json.NewObject();
+        _config = json;
     }
 
     [STAThread]

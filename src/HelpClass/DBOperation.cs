@@ -36,7 +36,7 @@ namespace HelpClass
 
             // The adapter is picked from the first three letters of the connection's type name,
             // e.g. "SqlConnection" gives "Sql" and "MySqlConnection" gives "MyS".
-            DbDataAdapter adapter = Adapter(conn.GetType().Name.ToString().Substring(0, 3));
+            DbDataAdapter adapter = Adapter(conn.GetType().Name.Substring(0, 3));
             try
             {
                 adapter.SelectCommand = cmd;
@@ -180,14 +180,14 @@ namespace HelpClass
             }
             else if (ApplicationConfig.dbType == DataBaseType.SQLServer)
             {
-                using (SqlConnection conn1 = new SqlConnection(conn))
-                using (SqlCommand commCmd = conn1.CreateCommand())
+                using (SqlConnection connection = new SqlConnection(conn))
+                using (SqlCommand commCmd = connection.CreateCommand())
                 {
                     SqlTransaction trans = null;
                     try
                     {
-                        conn1.Open();
-                        trans = conn1.BeginTransaction();
+                        connection.Open();
+                        trans = connection.BeginTransaction();
                         commCmd.CommandType = CommandType.Text;
                         commCmd.CommandText = sql;
                         commCmd.Transaction = trans;

@@ -30,7 +30,7 @@ namespace HelpClass
             try
             {
                 StringBuilder temp = new StringBuilder(500);
-                int i = GetPrivateProfileString(Section, Key, "", temp, 500, ApplicationConfig._iniPath);
+                GetPrivateProfileString(Section, Key, "", temp, 500, ApplicationConfig._iniPath);
                 return temp.ToString();
             }
             catch (Exception)

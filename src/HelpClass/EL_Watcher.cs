@@ -35,8 +35,7 @@ namespace HelpClass
                 {
                     FileSystemWatcher _FileWatcher = new FileSystemWatcher();
                     //图片文件的识别
-                    string ends_with_dot = "*." + item;
-                    _FileWatcher.Filter = ends_with_dot;
+                    _FileWatcher.Filter = "*." + item;
                     _FileWatcher.Path = ApplicationConfig._el_watching_path;
                     // Subfolders are watched because their names carry the grade used by
                     // EL_Transfer.

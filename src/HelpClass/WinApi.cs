@@ -75,7 +75,6 @@ namespace HelpClass
         /// <param name="processName">进程名称</param>
         public static void KillProcess(string processName)
         {
-            Process myproc = new Process();
             try
             {
                 foreach (Process thisproc in Process.GetProcessesByName(processName))
